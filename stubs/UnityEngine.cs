@@ -137,8 +137,8 @@ namespace UnityEngine
         internal void Kill()
         {
             if (activeInHierarchy) Walk(false);
-            SetParent(null);
             Forget();
+            SetParent(null);
         }
 
         internal void Forget()
