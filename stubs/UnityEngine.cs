@@ -350,30 +350,23 @@ namespace UnityEngine
         public Sprite sprite;
     }
 
+    // Nothing sounds or draws here: Play notes what played, Stop has nothing to stop.
     public class AudioSource : Behaviour
     {
-        public bool isPlaying;
+        public void Play() => Engine.played.Add("sound " + name);
 
-        public void Play()
+        public void Stop()
         {
-            isPlaying = true;
-            Engine.played.Add("sound " + name);
         }
-
-        public void Stop() => isPlaying = false;
     }
 
     public class ParticleSystem : Component
     {
-        public bool isPlaying;
+        public void Play() => Engine.played.Add("particle " + name + " at " + transform.position);
 
-        public void Play()
+        public void Stop()
         {
-            isPlaying = true;
-            Engine.played.Add("particle " + name + " at " + transform.position);
         }
-
-        public void Stop() => isPlaying = false;
     }
 
     public enum ForceMode
@@ -381,13 +374,15 @@ namespace UnityEngine
         Impulse
     }
 
-    // A body of mass 1: an impulse changes its velocity, a torque impulse its spin.
+    // A body of mass 1: an impulse changes its velocity; its spin is not shown, so a torque is dropped.
     public class Rigidbody : Component
     {
         public Vector3 velocity;
-        public Vector3 angularVelocity;
         public void AddForce(Vector3 force, ForceMode mode) => velocity += force;
-        public void AddTorque(Vector3 torque, ForceMode mode) => angularVelocity += torque;
+
+        public void AddTorque(Vector3 torque, ForceMode mode)
+        {
+        }
     }
 
     // The clock and the frame loop: due Invokes and timers in time order, then tweens and polls.
