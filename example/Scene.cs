@@ -144,7 +144,9 @@ public static class Scene
             w.partList = parts.Select(p => new Weapon.SetPart {namePart = p, isLock = lockedParts.Contains(p)}).ToList();
             foreach (var p in parts)
             {
-                Obj(p.ToString(), w.transform);
+                var part = Add<CamoItem>(p.ToString(), w.transform);
+                part.gameObject.AddComponent<SpriteRenderer>();
+                part.camo = body.camo;
             }
             var mod = Obj("MOD", w.transform.Find("mod_laser_01")).transform;
             Obj("laser", mod);

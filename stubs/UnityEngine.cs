@@ -166,10 +166,12 @@ namespace UnityEngine
 
         public T GetComponent<T>() => owner.GetComponent<T>();
 
-        public T[] GetComponentsInChildren<T>() => Tree(owner).SelectMany(g => g.components.OfType<T>()).ToArray();
+        public T[] GetComponentsInChildren<T>(bool includeInactive = false) =>
+            Tree(owner, includeInactive).SelectMany(g => g.components.OfType<T>()).ToArray();
 
-        private static IEnumerable<GameObject> Tree(GameObject g) =>
-            g.activeInHierarchy ? new[] {g}.Concat(g.children.SelectMany(Tree)) : Enumerable.Empty<GameObject>();
+        private static IEnumerable<GameObject> Tree(GameObject g, bool all) => all || g.activeInHierarchy
+            ? new[] {g}.Concat(g.children.SelectMany(c => Tree(c, all)))
+            : Enumerable.Empty<GameObject>();
     }
 
     public class Behaviour : Component

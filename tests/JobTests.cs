@@ -84,6 +84,8 @@ public class JobTests
         Assert.Equal(new[] {3, 7, 11}, Enumerable.Range(0, 12).Where(i => game.buildMode.camoItemList[i].lockImage.enabled));
         Play("click backCamoBtn");
         Assert.False(game.buildMode.camoPadTrans.gameObject.activeSelf);
+        Play("click partShowBtn", "click mod_grip_01");
+        Assert.Equal("camo_2", Part(game, "mod_grip_01").GetComponent<SpriteRenderer>().sprite.name);
     }
 
     [Fact]

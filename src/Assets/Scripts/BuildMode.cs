@@ -274,7 +274,7 @@ public class BuildMode : MonoBehaviour
                 .SetActive(dataSave.weaponDataList[weaponNum].lockCamo.Any(x => x == i));
         }
 
-        var obs = weapon.transform.GetComponentsInChildren<CamoItem>();
+        var obs = weapon.transform.GetComponentsInChildren<CamoItem>(true);
         foreach (var i in obs)
         {
             var spr = i.GetComponent<SpriteRenderer>();
