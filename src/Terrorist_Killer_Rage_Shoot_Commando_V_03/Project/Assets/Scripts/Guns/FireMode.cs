@@ -194,7 +194,7 @@ public class FireMode : MonoBehaviour {
 			disposable2.Clear ();
 			isPressedScreenBtn = true;
 
-			Observable.StartWith(Observable.Interval(TimeSpan.FromSeconds(weapon.timeShot)),0).TakeWhile(_ => isPressedScreenBtn).Subscribe(_ => {
+			Observable.Interval(TimeSpan.FromSeconds(weapon.timeShot)).StartWith(0).TakeWhile(_ => isPressedScreenBtn).Subscribe(_ => {
 				Shot ();
 			}).AddTo (disposable2);
 
@@ -455,12 +455,11 @@ public class FireMode : MonoBehaviour {
 		for (int i = 1; i < 3; i++) {
 
 			GameObject modObj = game.buildMode.VFindGameObject(weapon.transform, "MOD");
-			Transform mod = modObj ? modObj.transform : null;
 
-			if (mod && mod.gameObject.activeSelf) {
+			if (modObj && modObj.activeSelf) {
 				
 				laserBtn.gameObject.SetActive (true);
-				Transform laser = mod.Find ("laser");
+				Transform laser = modObj.transform.Find ("laser");
 
 				if (laser) {
 					laserPartObj = laser.gameObject;
@@ -479,12 +478,11 @@ public class FireMode : MonoBehaviour {
 		for (int i = 3; i < 5; i++) {
 
 			GameObject modObj = game.buildMode.VFindGameObject(weapon.transform, "MOD");
-			Transform mod = modObj ? modObj.transform : null;
 
-			if (mod && mod.gameObject.activeSelf) {
+			if (modObj && modObj.activeSelf) {
 
 				lightBtn.gameObject.SetActive (true);
-				Transform light = mod.Find ("light");
+				Transform light = modObj.transform.Find ("light");
 
 				if (light) {
 					lightPartObj = light.gameObject;
@@ -502,18 +500,18 @@ public class FireMode : MonoBehaviour {
 
 		for (int i = 0; i < weapon.transform.childCount; i++) {
 
-			Transform typeBullet = weapon.transform.GetChild(i).Find ("explosionPoint");
+			Transform explosionPoint = weapon.transform.GetChild(i).Find ("explosionPoint");
 
-			if (typeBullet && typeBullet.gameObject.activeInHierarchy) {
-				return typeBullet.transform.position;
+			if (explosionPoint && explosionPoint.gameObject.activeInHierarchy) {
+				return explosionPoint.position;
 			}
 		}
 
-		Transform thisTrans = weapon.transform.Find ("explDefault");
+		Transform explDefault = weapon.transform.Find ("explDefault");
 
-		if (thisTrans && thisTrans.gameObject.activeInHierarchy) {
+		if (explDefault && explDefault.gameObject.activeInHierarchy) {
 			
-			return thisTrans.transform.position;
+			return explDefault.position;
 		}
 
 		return Vector3.zero;
