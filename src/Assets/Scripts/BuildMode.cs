@@ -274,11 +274,9 @@ public class BuildMode : MonoBehaviour
                 .SetActive(dataSave.weaponDataList[weaponNum].lockCamo.Any(x => x == i));
         }
 
-        var obs = weapon.transform.GetComponentsInChildren<CamoItem>(true);
-        foreach (var i in obs)
+        foreach (var camoItem in weapon.transform.GetComponentsInChildren<CamoItem>(true))
         {
-            var spr = i.GetComponent<SpriteRenderer>();
-            spr.sprite = i.camo[dataSave.weaponDataList[weaponNum].skins];
+            camoItem.GetComponent<SpriteRenderer>().sprite = camoItem.camo[dataSave.weaponDataList[weaponNum].skins];
         }
     }
 
@@ -486,11 +484,10 @@ public class BuildMode : MonoBehaviour
 
     public void setupPart(DataBase.partWeapon part, bool isActive = true)
     {
-        var nam = part.ToString();
-        var f = VFindGameObject(weapon.transform, nam);
-        if (f)
+        var partObj = VFindGameObject(weapon.transform, part.ToString());
+        if (partObj)
         {
-            f.gameObject.SetActive(isActive);
+            partObj.SetActive(isActive);
         }
     }
 
