@@ -1,4 +1,4 @@
-// One test a job of ../shared/JOBS.md, then the rules they rest on, all through the example's scene,
+// One test for each thing the player does, then the rules they rest on, all through the example's scene,
 // its clock and its taps. The engine stand-in is one world: tests run one at a time.
 using System.Globalization;
 using System.Linq;
